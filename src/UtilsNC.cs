@@ -8,6 +8,7 @@ public partial class RMScript
     string resourceNodeBuilding = "";
     int victoryPointSeconds = 30;
     int victoryPointsToWin = 40;
+    string nodeOwnerQuestVar = "NodeOwner";
     string victoryPointsQuestVar = "VictoryPointsTeam";
     string pointDifferenceQuestVar = "VictoryPointDifference";
 
@@ -116,7 +117,7 @@ public partial class RMScript
         }
 
         // The owning team is kept in a quest variable named after the node's id.
-        string ownerQuestVar = "NodeOwner" + nodeID;
+        string ownerQuestVar = nodeOwnerQuestVar + nodeID;
         CreateTrigger(name + "_Owner", true, true);
         TriggerEffect_QuestVarSet(ownerQuestVar, UtilsNC_GetTeam(owner));
 
@@ -155,7 +156,7 @@ public partial class RMScript
         for (int player = 1; player <= 3; player++)
         {
             CreateTrigger(name + "_Gold" + player, true, false, true);
-            TriggerCondition_QuestVarCheck("NodeOwner" + nodeID, "==", UtilsNC_GetTeam(player));
+            TriggerCondition_QuestVarCheck(nodeOwnerQuestVar + nodeID, "==", UtilsNC_GetTeam(player));
             TriggerCondition_Timer(1);
             TriggerEffect_GrantResource(player, "Gold", resourceNodeGoldTrickle);
         }
@@ -180,7 +181,7 @@ public partial class RMScript
             for (int team = 1; team <= 2; team++)
             {
                 CreateTrigger("VictoryPoint" + nodeID + "_Team" + team, true, false, true);
-                TriggerCondition_QuestVarCheck("NodeOwner" + nodeID, "==", team);
+                TriggerCondition_QuestVarCheck(nodeOwnerQuestVar + nodeID, "==", team);
                 TriggerCondition_Timer(victoryPointSeconds);
                 TriggerEffect_QuestVarModify(victoryPointsQuestVar + team, "+", 1);
                 TriggerEffect_QuestVarModify(pointDifferenceQuestVar, team == 1 ? "+" : "-", 1);

@@ -56,6 +56,7 @@ public class RMScriptTests
         Assert.Equal(2, UnitsAt(286, 194).Single().Player);
         Assert.Equal(2, UnitsAt(280, 92).Single().Player);
         Assert.Equal(0, UnitsAt(131, 108).Single().Player);
+        Assert.Equal("SetTechStatus(1, 1652, 2)", Named("TopResource_Capture1").Effects.Last());
         Assert.Equal(Start(null, null, "NPC_MarineScout01", 4), NamesOf(2, 280, 188));
         Assert.Equal(Start(null, null, "NPC_MarineScout01", 4), NamesOf(2, 275, 87));
         Assert.Subset(Effects().ToHashSet(), new HashSet<string>
