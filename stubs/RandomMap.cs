@@ -70,7 +70,8 @@ public abstract class RandomMap
 
     private static void Append(List<string> list, string name, params object[] args)
     {
-        list.Add(name + "(" + string.Join(", ", args.Select(a => Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
+        list.Add(name + "(" + string.Join(", ", args.Select(a =>
+            Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
     }
 
     // ### Settings and map
@@ -86,14 +87,20 @@ public abstract class RandomMap
         string.Format(CultureInfo.InvariantCulture, "{0},0,{1}", x, z);
     public void SetStatusText(string text, float seconds) => Append(Calls, "SetStatusText", text, seconds);
     public void InitializeFromScenario(string scenario) => Append(Calls, "InitializeFromScenario", scenario);
-    public void SetCameraLocation(float xFraction, float zFraction) => Append(Calls, "SetCameraLocation", xFraction, zFraction);
-    public void AddObjectReplacement(int player, string name, string replacement) => Replacements[(player, name)] = replacement;
+    public void SetCameraLocation(float xFraction, float zFraction) =>
+        Append(Calls, "SetCameraLocation", xFraction, zFraction);
+    public void AddObjectReplacement(int player, string name, string replacement) =>
+        Replacements[(player, name)] = replacement;
     public void SetPlayerTeam(int player, int team) => Teams[player] = team;
 
     // ### Triggers
-    public static int CreateTrigger(string name, bool active = true, bool runImmediately = false, bool loop = false)
+    public static int CreateTrigger(string name, bool active = true, bool runImmediately = false,
+                                    bool loop = false)
     {
-        current = new Trigger { ID = Triggers.Count, Name = name, Active = active, RunImmediately = runImmediately, Loop = loop };
+        current = new Trigger
+        {
+            ID = Triggers.Count, Name = name, Active = active, RunImmediately = runImmediately, Loop = loop
+        };
         Triggers.Add(current);
         return current.ID;
     }
@@ -101,7 +108,8 @@ public abstract class RandomMap
     public void SwitchToTrigger(int id) => current = Triggers[id];
 
     public void TriggerCondition_Timer(float seconds) => Append(current.Conditions, "Timer", seconds);
-    public void TriggerCondition_PlayerUnitCountCoop(int player, int coopPlayer, string unit, string op, int count) =>
+    public void TriggerCondition_PlayerUnitCountCoop(int player, int coopPlayer, string unit, string op,
+                                                     int count) =>
         Append(current.Conditions, "PlayerUnitCountCoop", player, coopPlayer, unit, op, count);
     public void TriggerCondition_QuestVarCheck(string name, string op, int value) =>
         Append(current.Conditions, "QuestVarCheck", name, op, value);
@@ -113,21 +121,26 @@ public abstract class RandomMap
         Append(current.Effects, "UnitImmediateGarrison", unitID, containerID);
     public void TriggerEffect_MoveToPoint(int unitID, string loc, int arrivalTrigger, string queued) =>
         Append(current.Effects, "MoveToPoint", unitID, loc, arrivalTrigger, queued);
-    public void TriggerEffect_UnitCreate(int player, string unit, string loc) => Append(current.Effects, "UnitCreate", player, unit, loc);
+    public void TriggerEffect_UnitCreate(int player, string unit, string loc) =>
+        Append(current.Effects, "UnitCreate", player, unit, loc);
     public void TriggerEffect_FlareMinimap(int player, float seconds, string loc, string team) =>
         Append(current.Effects, "FlareMinimap", player, seconds, loc, team);
     public void TriggerEffect_Ungarrison(int unitID) => Append(current.Effects, "Ungarrison", unitID);
-    public void TriggerEffect_AIFunc(int player, string function, int value) => Append(current.Effects, "AIFunc", player, function, value);
-    public void TriggerEffect_QuestVarSet(string name, int value) => Append(current.Effects, "QuestVarSet", name, value);
+    public void TriggerEffect_AIFunc(int player, string function, int value) =>
+        Append(current.Effects, "AIFunc", player, function, value);
+    public void TriggerEffect_QuestVarSet(string name, int value) =>
+        Append(current.Effects, "QuestVarSet", name, value);
     public void TriggerEffect_QuestVarModify(string name, string op, int value) =>
         Append(current.Effects, "QuestVarModify", name, op, value);
-    public void TriggerEffect_ConvertUnit(int unitID, int player) => Append(current.Effects, "ConvertUnit", unitID, player);
+    public void TriggerEffect_ConvertUnit(int unitID, int player) =>
+        Append(current.Effects, "ConvertUnit", unitID, player);
     public void TriggerEffect_GrantResource(int player, string resource, int amount) =>
         Append(current.Effects, "GrantResource", player, resource, amount);
     public void TriggerEffect_SetTechStatus(int player, int techID, int status) =>
         Append(current.Effects, "SetTechStatus", player, techID, status);
     public void TriggerEffect_ShowCounter(string questVar, float xFraction, float zFraction) =>
         Append(current.Effects, "ShowCounter", questVar, xFraction, zFraction);
-    public void TriggerEffect_AddObjective(int player, string textKey) => Append(current.Effects, "AddObjective", player, textKey);
+    public void TriggerEffect_AddObjective(int player, string textKey) =>
+        Append(current.Effects, "AddObjective", player, textKey);
     public void TriggerEffect_PlayerDefeat(int player) => Append(current.Effects, "PlayerDefeat", player);
 }

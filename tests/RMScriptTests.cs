@@ -35,8 +35,10 @@ public class RMScriptTests
     {
         Run();
 
-        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_NorthernHero01", "NPC_MarineScout01", 5), NamesOf(1, 48, 67));
-        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_MarkozHero01", "NPC_MarkozScout01", 5), NamesOf(2, 295, 36));
+        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_NorthernHero01", "NPC_MarineScout01", 5),
+                     NamesOf(1, 48, 67));
+        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_MarkozHero01", "NPC_MarkozScout01", 5),
+                     NamesOf(2, 295, 36));
         Assert.Equal(4, RandomMap.Units.Count(u => u.Name == "NPC_CityDefenseResource"));
         Assert.Equal(3, RandomMap.Units.Count(u => u.Name == "NPC_CityDefenseVictory"));
         Assert.Subset(Effects().ToHashSet(), new HashSet<string>
@@ -51,8 +53,10 @@ public class RMScriptTests
     {
         Run(flip: true);
 
-        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_MarkozHero01", "NPC_MarkozScout01", 5), NamesOf(1, 29, 44));
-        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_NorthernHero01", "NPC_MarineScout01", 5), NamesOf(2, 299, 46));
+        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_MarkozHero01", "NPC_MarkozScout01", 5),
+                     NamesOf(1, 29, 44));
+        Assert.Equal(Start("NPC_CityDefenseFactory", "NPC_NorthernHero01", "NPC_MarineScout01", 5),
+                     NamesOf(2, 299, 46));
         Assert.Equal(2, UnitsAt(286, 194).Single().Player);
         Assert.Equal(2, UnitsAt(280, 92).Single().Player);
         Assert.Equal(0, UnitsAt(131, 108).Single().Player);
@@ -80,7 +84,8 @@ public class RMScriptTests
         Assert.Equal(1, RandomMap.Teams[3]);
         Assert.Equal(2, RandomMap.Teams[2]);
         Assert.Contains("ShowProtip(TIP_B04_Coop_Gameplay)", Effects());
-        Assert.Contains("PlayerUnitCountCoop(1, 3, NPC_NorthernHero01, <, 2)", Named("_HERO_RESPAWN_PROTIP").Conditions);
+        Assert.Contains("PlayerUnitCountCoop(1, 3, NPC_NorthernHero01, <, 2)",
+                        Named("_HERO_RESPAWN_PROTIP").Conditions);
     }
 
     [Fact]
@@ -101,7 +106,8 @@ public class RMScriptTests
             Trigger move = Named("moveboat" + i), eject = Named("eject" + i);
             float timer = float.Parse(move.Conditions.Single()[6..^1], CultureInfo.InvariantCulture);
             Assert.InRange(timer, 180 * (i + 1), 180 * (i + 1) + 90);
-            Assert.Matches($@"^MoveToPoint\({boat.ID}, (75,0,286|206,0,174|158,0,233), {eject.ID}, false\)$", move.Effects[0]);
+            Assert.Matches($@"^MoveToPoint\({boat.ID}, (75,0,286|206,0,174|158,0,233), {eject.ID}, false\)$",
+                           move.Effects[0]);
             Assert.False(eject.Active);
             Assert.Equal("Ungarrison(" + boat.ID + ")", eject.Effects[0]);
         }
@@ -118,15 +124,18 @@ public class RMScriptTests
         int top = NodeAt(286, 194);
         Assert.Equal(new[] { "QuestVarSet(NodeOwner" + top + ", 0)" }, Named("TopResource_Owner").Effects);
         Trigger neutral = Named("TopResource_Neutral2");
-        Assert.Equal(new[] { $"QuestVarCheck(NodeOwner{top}, ==, 1)", $"UnitsInRange(2, UnitTypeScout1, {top}, 16)", "Timer(3)" },
+        Assert.Equal(new[] { $"QuestVarCheck(NodeOwner{top}, ==, 1)",
+                             $"UnitsInRange(2, UnitTypeScout1, {top}, 16)", "Timer(3)" },
                      neutral.Conditions);
         Assert.Equal(new[] { $"ConvertUnit({top}, 0)", $"QuestVarSet(NodeOwner{top}, 0)" }, neutral.Effects);
         Assert.True(neutral.Loop);
 
         Trigger capture = Named("TopResource_Capture1");
-        Assert.Equal(new[] { $"QuestVarCheck(NodeOwner{top}, ==, 0)", $"UnitsInRange(1, UnitTypeScout1, {top}, 16)", "Timer(5)" },
+        Assert.Equal(new[] { $"QuestVarCheck(NodeOwner{top}, ==, 0)",
+                             $"UnitsInRange(1, UnitTypeScout1, {top}, 16)", "Timer(5)" },
                      capture.Conditions);
-        Assert.Equal(new[] { $"ConvertUnit({top}, 1)", $"QuestVarSet(NodeOwner{top}, 1)", "SetTechStatus(1, 1645, 2)" },
+        Assert.Equal(new[] { $"ConvertUnit({top}, 1)",
+                             $"QuestVarSet(NodeOwner{top}, 1)", "SetTechStatus(1, 1645, 2)" },
                      capture.Effects);
         Assert.Equal("SetTechStatus(2, 1652, 2)", Named("TopResource_Capture2").Effects.Last());
         Assert.Contains($"QuestVarCheck(NodeOwner{top}, ==, 1)", Named("TopResource_Gold3").Conditions);
@@ -137,7 +146,8 @@ public class RMScriptTests
     }
 
     private static string[] Waves() => RandomMap.Triggers.Where(t => t.Name.StartsWith("AdaptiveWave")).Select(t =>
-        $"{t.Conditions.Single()} {t.Effects.Count(e => e == "UnitCreate(2, UnitTypeScout1, 309,0,13)")} {t.Effects.Last()} {t.Loop}")
+        $"{t.Conditions.Single()} {t.Effects.Count(e => e == "UnitCreate(2, UnitTypeScout1, 309,0,13)")} " +
+        $"{t.Effects.Last()} {t.Loop}")
         .ToArray();
 
     [Fact]
@@ -147,8 +157,10 @@ public class RMScriptTests
 
         Assert.Equal(new[]
         {
-            "Timer(45) 5 AIFunc(2, attackWithAdaptiveArmy, 5) False", "Timer(90) 8 AIFunc(2, attackWithAdaptiveArmy, 8) False",
-            "Timer(135) 11 AIFunc(2, attackWithAdaptiveArmy, 11) False", "Timer(180) 14 AIFunc(2, attackWithAdaptiveArmy, 14) False",
+            "Timer(45) 5 AIFunc(2, attackWithAdaptiveArmy, 5) False",
+            "Timer(90) 8 AIFunc(2, attackWithAdaptiveArmy, 8) False",
+            "Timer(135) 11 AIFunc(2, attackWithAdaptiveArmy, 11) False",
+            "Timer(180) 14 AIFunc(2, attackWithAdaptiveArmy, 14) False",
             "Timer(225) 15 AIFunc(2, attackWithAdaptiveArmy, 15) True"
         }, Waves());
         foreach ((int gap, int units) in new[] { (6, 3), (12, 6), (20, 10) })
@@ -160,7 +172,8 @@ public class RMScriptTests
         }
 
         int victory = NodeAt(174, 94);
-        Assert.Equal(new[] { "QuestVarModify(VictoryPointsTeam2, +, 1)", "QuestVarModify(VictoryPointDifference, -, 1)" },
+        Assert.Equal(new[] { "QuestVarModify(VictoryPointsTeam2, +, 1)",
+                             "QuestVarModify(VictoryPointDifference, -, 1)" },
                      Named($"VictoryPoint{victory}_Team2").Effects);
 
         Run(flip: true, coop: true);
