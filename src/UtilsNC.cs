@@ -6,8 +6,8 @@ public partial class RMScript
     bool isMapFlipped = false;
     string victoryNodeBuilding = "";
     string resourceNodeBuilding = "";
-    int victoryPointSeconds = 30;
-    int victoryPointsToWin = 40;
+    int victoryPointSeconds;
+    int victoryPointsToWin;
     string nodeOwnerQuestVar = "NodeOwner";
     string victoryPointsQuestVar = "VictoryPointsTeam";
     string pointDifferenceQuestVar = "VictoryPointDifference";
