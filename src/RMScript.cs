@@ -13,9 +13,7 @@ public partial class RMScript : RandomMap
         // such as whether this map is repeatable one after another, etc.
 
         bool isRepeatable = VariableGet("isRepeatable", false);
-        bool isFlipped =
-            VariableGet("isFlipMode",
-                        false);
+        bool isFlipped = VariableGet("isFlipMode", false);
         // Marine and Markoz lists are paired by index; each entry in one must have a matching
         // entry in the other.
         List<Vector<float>> startingMarineLocs = new List<Vector<float>>();
