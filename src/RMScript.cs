@@ -191,10 +191,10 @@ public partial class RMScript : RandomMap
                 }
 
                 // trigger that moves the boat
-                int t0 = RandomMap.CreateTrigger("moveboat" + i);
+                int moveBoatTrigger = RandomMap.CreateTrigger("moveboat" + i);
 
                 // eject boat move
-                int t1 = CreateTrigger("eject" + i, false, false);
+                int ejectTrigger = CreateTrigger("eject" + i, false, false);
 
                 // determine where to move it
                 Vector<float> spawnedBoatGarrisonLoc =
@@ -203,13 +203,13 @@ public partial class RMScript : RandomMap
                     GetTriggerLocationString(spawnedBoatGarrisonLoc.X, spawnedBoatGarrisonLoc.Z);
 
                 // wait until it spawns and move it to this location
-                SwitchToTrigger(t0);
+                SwitchToTrigger(moveBoatTrigger);
                 // Waves start at 180, 360 and 540 seconds, each plus up to 90 random seconds; with
                 // i = 2 the earliest is 540 and the latest 630.
                 TriggerCondition_Timer(180 * (i + 1) + RandFloat(0f, 90f));
-                // Arrival at the point fires t1, which was created with its first two flags false;
-                // only this arrival starts the unload step.
-                TriggerEffect_MoveToPoint(boatID, loc, t1, "false");
+                // Arrival at the point fires the eject trigger, which was created with its first two
+                // flags false; only this arrival starts the unload step.
+                TriggerEffect_MoveToPoint(boatID, loc, ejectTrigger, "false");
                 // I need visibility for the player
                 TriggerEffect_UnitCreate(1, "Con_SpyglassRevealer_E", loc);
                 TriggerEffect_FlareMinimap(1, 1f, loc, "false");
@@ -220,7 +220,7 @@ public partial class RMScript : RandomMap
                 }
 
                 // unload and send the boat away
-                SwitchToTrigger(t1);
+                SwitchToTrigger(ejectTrigger);
                 TriggerEffect_Ungarrison(boatID);
                 // After unloading, the boat is sent to the map edge so it does not stay at the
                 // landing spot.
